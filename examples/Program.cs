@@ -1,0 +1,22 @@
+using System;
+
+namespace Weldetra.Examples
+{
+	/// <summary>Runs the example of one part, chosen by the first argument.</summary>
+	static class Program
+	{
+		[STAThread]
+		static int Main(string[] args)
+		{
+			switch (args.Length > 0 ? args[0] : "")
+			{
+				case "scheduler":
+					SchedulerExample.Run();
+					return 0;
+				default:
+					Console.Error.WriteLine("usage: Examples.exe scheduler");
+					return 2;
+			}
+		}
+	}
+}
