@@ -13,8 +13,10 @@ namespace Weldetra.Examples
 				case "scheduler":
 					SchedulerExample.Run();
 					return 0;
+				case "data":
+					return DataAccessExample.Run();
 				default:
-					Console.Error.WriteLine("usage: Examples.exe scheduler");
+					Console.Error.WriteLine("usage: Examples.exe scheduler|data");
 					return 2;
 			}
 		}

@@ -1,0 +1,114 @@
+using System;
+using Weldetra.Framework.BaseObjects;
+using Weldetra.Framework.BaseObjects.DataAccess;
+using Xunit;
+
+namespace Weldetra.Tests
+{
+	/// <summary>Part 004's jobs through BaseDataAccessClassSQL against the SQL Server stand-in.</summary>
+	[Collection("SqlServer")]
+	public class DataAccessServerTests
+	{
+		class Calls : BaseDataAccessClassSQL
+		{
+			public Calls(BaseDataAccessOptions p_options) : base(p_options) { }
+			public BaseResult Proc(String p_name) { return ExecuteStoredProc(p_name); }
+			public BaseResult Sql(String p_sql) { return ExecuteSqlStatement(p_sql); }
+		}
+
+		readonly String m_key = "Tests." + Guid.NewGuid().ToString("N");
+		readonly BaseDataAccessOptions m_options;
+
+		public DataAccessServerTests(SqlServerFixture p_server)
+		{
+			m_options = new BaseDataAccessOptions { ConnectionString = p_server.ConnectionString };
+		}
+
+		Calls New(Boolean p_cacheSchema = false)
+		{
+			return new Calls(new BaseDataAccessOptions { ConnectionString = m_options.ConnectionString, CacheSchema = p_cacheSchema });
+		}
+
+		Object Titles()
+		{
+			return New().Sql("SELECT STRING_AGG(LayoutTitle, ',') FROM Layouts WHERE LayoutKey = '" + m_key + "'").Data;
+		}
+
+		String Insert(String p_title)
+		{
+			return "INSERT INTO Layouts (LayoutTitle, LayoutKey) VALUES ('" + p_title + "', '" + m_key + "')";
+		}
+
+		[Fact]
+		public void StoredProcedureGetsItsParametersFromTheSchemaWithAndWithoutCache()
+		{
+			Calls insert = New();
+			insert.SearchParameters.Set("LayoutTitle", "Mine");
+			insert.SearchParameters.Set("LayoutKey", m_key);
+			insert.SearchParameters.Set("DefaultLayout", "True");
+			insert.SearchParameters.Set("DateCreated", "2026-12-14 10:30:00");
+			BaseResult inserted = insert.Proc("LayoutsInsert");
+			Assert.Equal(BaseResult.ResultTypes.Success, inserted.ResultType);
+			Assert.False(BaseDataAccessSchemaCache.ParameterCache.ContainsKey("[LayoutsInsert]"));
+			Assert.Equal(true, New().Sql("SELECT DefaultLayout FROM Layouts WHERE LayoutID = " + inserted.Data).Data);
+			Assert.Equal(new DateTime(2026, 12, 14, 10, 30, 0), New().Sql("SELECT DateCreated FROM Layouts WHERE LayoutID = " + inserted.Data).Data);
+
+			for (Int32 i = 0; i < 2; i++)
+			{
+				Calls delete = New(true);
+				delete.SearchParameters.Set("LayoutID", inserted.Data.ToString());
+				BaseResult deleted = delete.Proc("LayoutsDelete");
+				Assert.Equal(i == 0 ? BaseResult.ResultTypes.Success : BaseResult.ResultTypes.ResultsAreInvalid, deleted.ResultType);
+			}
+			Assert.Equal("@LayoutID", Assert.Single(BaseDataAccessSchemaCache.ParameterCache["[LayoutsDelete]"]).ParameterName);
+		}
+
+		[Fact]
+		public void NegativeReturnValueAndDatabaseErrorBecomeInvalidResults()
+		{
+			Calls delete = New();
+			delete.SearchParameters.Set("LayoutID", "-5");
+			BaseResult result = delete.Proc("LayoutsDelete");
+			Assert.Equal(BaseResult.ResultTypes.ResultsAreInvalid, result.ResultType);
+			Assert.Equal("Error Returned from Stored Procedure LayoutsDelete", result.Message);
+			Assert.Null(result.Data);
+
+			Calls insert = New();
+			insert.SearchParameters.Set("LayoutKey", m_key);
+			result = insert.Proc("LayoutsInsert");
+			Assert.Equal(BaseResult.ResultTypes.ResultsAreInvalid, result.ResultType);
+			Assert.StartsWith("Database Error Encountered.  Error: ", result.Message);
+			Assert.Contains("LayoutTitle", result.Message);
+		}
+
+		[Fact]
+		public void SqlStatementIsCommittedOrRolledBackOnItsOwn()
+		{
+			Assert.Equal(BaseResult.ResultTypes.Success, New().Sql(Insert("Kept")).ResultType);
+			BaseResult failed = New().Sql(Insert("Lost") + "; INSERT INTO NoSuchTable VALUES (1)");
+			Assert.Equal(BaseResult.ResultTypes.ResultsAreInvalid, failed.ResultType);
+			Assert.Contains("NoSuchTable", failed.Message);
+			Assert.Equal("Kept", Titles());
+		}
+
+		[Fact]
+		public void TransactionOverSeveralCallsIsCommittedOrRolledBack()
+		{
+			Calls calls = New();
+			Assert.True(calls.BeginTransaction());
+			Assert.False(calls.BeginTransaction());
+			Assert.Equal("Transaction already started", Assert.Single(calls.Errors).Message);
+			calls.Sql(Insert("A"));
+			calls.Sql(Insert("B"));
+			Assert.True(calls.CommitTransaction());
+
+			Assert.True(calls.BeginTransaction());
+			calls.Sql(Insert("C"));
+			calls.SearchParameters.Set("LayoutID", "-1");
+			Assert.Equal(BaseResult.ResultTypes.ResultsAreInvalid, calls.Proc("LayoutsDelete").ResultType);
+			Assert.Equal("A,B,C", calls.Sql("SELECT STRING_AGG(LayoutTitle, ',') FROM Layouts WHERE LayoutKey = '" + m_key + "'").Data);
+			Assert.True(calls.RollbackTransaction());
+			Assert.Equal("A,B", Titles());
+		}
+	}
+}
