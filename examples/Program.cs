@@ -13,10 +13,13 @@ namespace Weldetra.Examples
 				case "scheduler":
 					SchedulerExample.Run();
 					return 0;
+				case "designer":
+					DesignerExample.Run();
+					return 0;
 				case "data":
 					return DataAccessExample.Run();
 				default:
-					Console.Error.WriteLine("usage: Examples.exe scheduler|data");
+					Console.Error.WriteLine("usage: Examples.exe designer|scheduler|data");
 					return 2;
 			}
 		}

@@ -4,17 +4,9 @@ using System.ComponentModel.Design;
 using System.Drawing;
 using System.Windows.Forms.Design;
 
-using DevExpress.Data;
 using DevExpress.Utils;
-using DevExpress.Utils.Design;
-using DevExpress.Utils.Localization;
 using DevExpress.XtraPrinting;
-using DevExpress.XtraReports.Design.Localization;
-using DevExpress.XtraReports.Localization;
 using DevExpress.XtraReports.UI;
-using DevExpress.XtraRichEdit;
-using DevExpress.XtraRichEdit.API.Native;
-using DevExpress.XtraRichEdit.Model;
 using DevExpress.XtraReports.Native.Data;
 
 namespace DevExpress.XtraReports.Design {
