@@ -16,10 +16,16 @@ namespace Weldetra.Examples
 				case "designer":
 					DesignerExample.Run();
 					return 0;
+				case "grid":
+					GridExample.Run();
+					return 0;
+				case "report":
+					GridExample.Report(args[1], args[2]);
+					return 0;
 				case "data":
 					return DataAccessExample.Run();
 				default:
-					Console.Error.WriteLine("usage: Examples.exe designer|scheduler|data");
+					Console.Error.WriteLine("usage: Examples.exe designer|scheduler|grid|report LAYOUT OUT|data");
 					return 2;
 			}
 		}

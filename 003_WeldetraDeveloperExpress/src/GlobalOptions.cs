@@ -1,13 +1,8 @@
 using System;
 using System.Drawing;
-using DevExpress.XtraBars;
-using DevExpress.XtraTreeList;
-using Weldetra.Framework.Common.Formatting;
 using Weldetra.Framework.BaseObjects.DataAccess;
-using Weldetra.Framework.BaseObjects.BusinessLogic;
 using Weldetra.DeveloperExpress.BusinessObjects;
 using Weldetra.DeveloperExpress.Controls.EditControls;
-using Weldetra.Framework.Common;
 
 namespace Weldetra.DeveloperExpress
 {

@@ -1,5 +1,4 @@
 using System;
-using Weldetra.Framework.Common;
 using Weldetra.Framework.BaseObjects.Security;
 using Weldetra.Framework.BaseObjects;
 

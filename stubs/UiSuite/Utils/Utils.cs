@@ -1,5 +1,6 @@
 // Stand-in for the UI suite's utilities (see README.md): only what this project calls.
 using System.Collections.Generic;
+using System.Drawing;
 
 namespace DevExpress.Utils
 {
@@ -8,6 +9,13 @@ namespace DevExpress.Utils
 	{
 		/// <summary>Everything: each column's visibility, order, width and editability.</summary>
 		public static readonly OptionsLayoutBase FullLayout = new OptionsLayoutBase();
+	}
+
+	/// <summary>Colours a cell is painted with.</summary>
+	public class AppearanceObject
+	{
+		public Color BackColor { get; set; }
+		public Color ForeColor { get; set; }
 	}
 
 	/// <summary>A tool tip of titled lines of text.</summary>

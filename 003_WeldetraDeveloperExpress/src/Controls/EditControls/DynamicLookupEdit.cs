@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Weldetra.Framework.BaseObjects;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
-using DevExpress.LookAndFeel;
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
 

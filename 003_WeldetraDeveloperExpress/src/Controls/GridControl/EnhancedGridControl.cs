@@ -13,7 +13,6 @@ using DevExpress.XtraPrinting;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
-using DevExpress.XtraGrid.Views.Card;
 using System.ComponentModel;
 using MessageBox = Weldetra.DeveloperExpress.Dialogs.MessageBox;
 using SortOrder = Weldetra.Framework.Enums.SortOrder;
