@@ -132,7 +132,6 @@ namespace Weldetra.DeveloperExpress.Dialogs
 		AdvancedGridColumnEditorDialog(CheckedListBox p_columns) : base("Edit Columns", p_columns)
 		{
 			m_columns = p_columns;
-			m_columns.Format += (sender, e) => e.Value = ((GridColumn)e.ListItem).GetCaption();
 			ClientSize = new Size(300, 300);
 			FlowLayoutPanel moves = new FlowLayoutPanel { Dock = DockStyle.Right, Width = 70, FlowDirection = FlowDirection.TopDown };
 			moves.Controls.Add(MoveButton("Up", -1));

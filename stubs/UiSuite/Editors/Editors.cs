@@ -147,9 +147,9 @@ namespace DevExpress.XtraLayout
 
 		public LayoutControlItem GetItemByControl(Control control) => Items.FirstOrDefault(item => item.Control == control);
 
+		/// <summary>Places the items only; other children (a popup, say) keep the bounds they are given.</summary>
 		protected override void OnLayout(LayoutEventArgs levent)
 		{
-			base.OnLayout(levent);
 			int top = 4, captionWidth = 100;
 			foreach (LayoutControlItem item in Items)
 			{

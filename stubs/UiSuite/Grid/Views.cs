@@ -48,6 +48,8 @@ namespace DevExpress.XtraGrid.Columns
 		}
 
 		public string GetCaption() => string.IsNullOrEmpty(Caption) ? FieldName : Caption;
+
+		public override string ToString() => GetCaption();
 	}
 
 	public class GridColumnCollection : List<GridColumn>
@@ -365,17 +367,15 @@ namespace DevExpress.XtraGrid.Views.Grid
 				foreach (GridColumn column in columns)
 				{
 					Rectangle cell = new Rectangle(x, HeaderHeight + (row - topRow) * RowHeight, column.Width, RowHeight);
-					AppearanceObject appearance = new AppearanceObject
-					{
-						BackColor = highlighted ? SystemColors.Highlight : SystemColors.Window,
-						ForeColor = highlighted ? SystemColors.HighlightText : SystemColors.WindowText
-					};
+					Color back = highlighted ? SystemColors.Highlight : SystemColors.Window, fore = highlighted ? SystemColors.HighlightText : SystemColors.WindowText;
+					AppearanceObject appearance = new AppearanceObject { BackColor = back, ForeColor = fore };
 					RowCellCustomDrawEventArgs e = new RowCellCustomDrawEventArgs(row, column, GetDisplayText(row, column), appearance);
 					CustomDrawCell?.Invoke(this, e);
-					using (SolidBrush back = new SolidBrush(appearance.BackColor.IsEmpty ? SystemColors.Window : appearance.BackColor))
-						graphics.FillRectangle(back, cell);
+					// An empty colour keeps the one the cell would have had.
+					using (SolidBrush brush = new SolidBrush(appearance.BackColor.IsEmpty ? back : appearance.BackColor))
+						graphics.FillRectangle(brush, cell);
 					graphics.DrawRectangle(SystemPens.ControlLight, cell);
-					TextRenderer.DrawText(graphics, e.DisplayText, font, cell, appearance.ForeColor.IsEmpty ? SystemColors.WindowText : appearance.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+					TextRenderer.DrawText(graphics, e.DisplayText, font, cell, appearance.ForeColor.IsEmpty ? fore : appearance.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
 					x += column.Width;
 				}
 			}
