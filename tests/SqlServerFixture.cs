@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Weldetra.Tests
 {
 	/// <summary>Starts the SQL Server stand-in on a free loopback port, with the layouts schema
