@@ -22,10 +22,12 @@ namespace Weldetra.Examples
 				case "report":
 					GridExample.Report(args[1], args[2]);
 					return 0;
+				case "service":
+					return ServiceExample.Run(args.Length > 1 ? args[1] : "standin");
 				case "data":
 					return DataAccessExample.Run();
 				default:
-					Console.Error.WriteLine("usage: Examples.exe designer|scheduler|grid|report LAYOUT OUT|data");
+					Console.Error.WriteLine("usage: Examples.exe designer|scheduler|grid|report LAYOUT OUT|data|service [PASSWORD]");
 					return 2;
 			}
 		}

@@ -16,19 +16,33 @@ namespace Weldetra.Tests
 
 		public SqlServerFixture()
 		{
-			String root = AppDomain.CurrentDomain.BaseDirectory;
-			while (!File.Exists(Path.Combine(root, "Weldetra.slnx")))
-				root = Path.GetDirectoryName(root.TrimEnd('/'));
-			String server = Path.Combine(root, "stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll");
-			String schema = Path.Combine(root, "003_WeldetraDeveloperExpress/Database/Layouts.sql");
-			m_process = Process.Start(new ProcessStartInfo("dotnet", String.Format("\"{0}\" --port 0 --data \"{1}\" --schema \"{2}\"", server, m_dataFile, schema))
+			m_process = Start("dotnet", "stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll", String.Format("--port 0 --data \"{0}\" --schema \"{1}\"",
+				m_dataFile, Path.Combine(Root, "003_WeldetraDeveloperExpress/Database/Layouts.sql")), out String port);
+			ConnectionString = "Data Source=127.0.0.1," + port + ";Initial Catalog=Weldetra;User ID=sa;Password=standin";
+		}
+
+		static String Root
+		{
+			get
+			{
+				String root = AppDomain.CurrentDomain.BaseDirectory;
+				while (!File.Exists(Path.Combine(root, "Weldetra.slnx")))
+					root = Path.GetDirectoryName(root.TrimEnd('/'));
+				return root;
+			}
+		}
+
+		/// <summary>Starts a stand-in of the repository and reads the loopback port it prints.</summary>
+		public static Process Start(String p_host, String p_program, String p_arguments, out String p_port)
+		{
+			Process process = Process.Start(new ProcessStartInfo(p_host, String.Format("\"{0}\" {1}", Path.Combine(Root, p_program), p_arguments))
 			{
 				UseShellExecute = false,
 				RedirectStandardOutput = true
 			});
-			String line = m_process.StandardOutput.ReadLine() ?? throw new InvalidOperationException("The SQL Server stand-in did not start.");
-			String port = line.Substring(line.IndexOf("127.0.0.1:") + 10).Split(',')[0];
-			ConnectionString = "Data Source=127.0.0.1," + port + ";Initial Catalog=Weldetra;User ID=sa;Password=standin";
+			String line = process.StandardOutput.ReadLine() ?? throw new InvalidOperationException(p_program + " did not start.");
+			p_port = line.Substring(line.IndexOf("127.0.0.1:") + 10).Split(',')[0];
+			return process;
 		}
 
 		public String ConnectionString { get; }
