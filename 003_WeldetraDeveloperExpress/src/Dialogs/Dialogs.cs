@@ -148,12 +148,12 @@ namespace Weldetra.DeveloperExpress.Dialogs
 		Button MoveButton(string p_text, int p_step)
 		{
 			Button button = new Button { Text = p_text };
-			button.Click += (sender, e) => Move(p_step);
+			button.Click += (sender, e) => MoveColumn(p_step);
 			return button;
 		}
 
 		/// <summary>Moves the selected column up or down the list.</summary>
-		public void Move(int p_step)
+		void MoveColumn(int p_step)
 		{
 			int index = m_columns.SelectedIndex, target = index + p_step;
 			if (index < 0 || target < 0 || target >= m_columns.Items.Count)
