@@ -258,10 +258,10 @@ namespace DevExpress.XtraGrid.Views.Grid
 			return columns;
 		}
 
-		string GetDisplayText(int rowHandle, GridColumn column)
+		string GetDisplayText(PropertyDescriptorCollection properties, int rowHandle, GridColumn column)
 		{
 			object row = GetRow(rowHandle);
-			PropertyDescriptor property = row == null ? null : ListBindingHelper.GetListItemProperties(Rows).Find(column.FieldName, true);
+			PropertyDescriptor property = row == null ? null : properties.Find(column.FieldName, true);
 			object value = property?.GetValue(row);
 			return value is bool flag ? (flag ? "[x]" : "[ ]") : Convert.ToString(value);
 		}
@@ -269,8 +269,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 		internal GridTable GetTable()
 		{
 			List<GridColumn> columns = DisplayColumns();
+			PropertyDescriptorCollection properties = ListBindingHelper.GetListItemProperties(Rows);
 			return new GridTable(columns.Select(c => c.GetCaption()).ToArray(),
-				Enumerable.Range(0, RowCount).Select(row => columns.Select(c => GetDisplayText(row, c)).ToArray()).ToList());
+				Enumerable.Range(0, RowCount).Select(row => columns.Select(c => GetDisplayText(properties, row, c)).ToArray()).ToList());
 		}
 
 		int HeaderHeight => OptionsView.ShowColumnHeaders ? RowHeight + 2 : 0;
@@ -347,6 +348,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 		internal void Paint(Graphics graphics, Rectangle bounds)
 		{
 			List<GridColumn> columns = DisplayColumns();
+			PropertyDescriptorCollection properties = Rows == null ? null : ListBindingHelper.GetListItemProperties(Rows);
 			Font font = GridControl.Font;
 			int x = 0;
 			if (OptionsView.ShowColumnHeaders)
@@ -369,7 +371,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 					Rectangle cell = new Rectangle(x, HeaderHeight + (row - topRow) * RowHeight, column.Width, RowHeight);
 					Color back = highlighted ? SystemColors.Highlight : SystemColors.Window, fore = highlighted ? SystemColors.HighlightText : SystemColors.WindowText;
 					AppearanceObject appearance = new AppearanceObject { BackColor = back, ForeColor = fore };
-					RowCellCustomDrawEventArgs e = new RowCellCustomDrawEventArgs(row, column, GetDisplayText(row, column), appearance);
+					RowCellCustomDrawEventArgs e = new RowCellCustomDrawEventArgs(row, column, GetDisplayText(properties, row, column), appearance);
 					CustomDrawCell?.Invoke(this, e);
 					// An empty colour keeps the one the cell would have had.
 					using (SolidBrush brush = new SolidBrush(appearance.BackColor.IsEmpty ? back : appearance.BackColor))
