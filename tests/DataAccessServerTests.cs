@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using Weldetra.Framework.BaseObjects;
 using Weldetra.Framework.BaseObjects.DataAccess;
 using Xunit;
@@ -14,6 +15,12 @@ namespace Weldetra.Tests
 			public Calls(BaseDataAccessOptions p_options) : base(p_options) { }
 			public BaseResult Proc(String p_name) { return ExecuteStoredProc(p_name); }
 			public BaseResult Sql(String p_sql) { return ExecuteSqlStatement(p_sql); }
+			public void Fill(String p_name, Object p_source)
+			{
+				SqlCommand command = new SqlCommand("[" + p_name + "]");
+				CreateParameterList(command);
+				LoadParametersFromObject(p_source, command.Parameters, null);
+			}
 		}
 
 		readonly String m_key = "Tests." + Guid.NewGuid().ToString("N");
@@ -61,6 +68,30 @@ namespace Weldetra.Tests
 				Assert.Equal(i == 0 ? BaseResult.ResultTypes.Success : BaseResult.ResultTypes.ResultsAreInvalid, deleted.ResultType);
 			}
 			Assert.Equal("@LayoutID", Assert.Single(BaseDataAccessSchemaCache.ParameterCache["[LayoutsDelete]"]).ParameterName);
+		}
+
+		[Fact]
+		public void StringParametersAreCheckedInCharactersAndMaxLengthIsNotChecked()
+		{
+			String procedure = "Sized" + Guid.NewGuid().ToString("N");
+			New().Sql("CREATE PROCEDURE " + procedure + " @LayoutTitle nvarchar(5), @LayoutKey nvarchar(max) AS " +
+				"INSERT INTO Layouts (LayoutTitle, LayoutKey) VALUES (@LayoutTitle, @LayoutKey); RETURN SCOPE_IDENTITY()");
+			String key = m_key + new String('k', 5000);
+
+			Calls insert = New();
+			insert.SearchParameters.Set("LayoutTitle", "Fives");
+			insert.SearchParameters.Set("LayoutKey", key);
+			BaseResult inserted = insert.Proc(procedure);
+			Assert.Equal(BaseResult.ResultTypes.Success, inserted.ResultType);
+			Assert.Equal(key, New().Sql("SELECT LayoutKey FROM Layouts WHERE LayoutID = " + inserted.Data).Data);
+
+			insert = New();
+			insert.SearchParameters.Set("LayoutTitle", "Sixes!");
+			Assert.Contains("Value Truncated!  Database only supports up to 5 characters, string is 6", Assert.Throws<BaseException>(() => insert.Proc(procedure)).Message);
+
+			New().Fill(procedure, new { LayoutTitle = "Fives", LayoutKey = key });
+			BaseException e = Assert.Throws<BaseException>(() => New().Fill(procedure, new { LayoutTitle = "Sixes!", LayoutKey = key }));
+			Assert.Contains("Value Would be Truncated!  Database only supports up to 5 characters, string is 6", e.Message);
 		}
 
 		[Fact]

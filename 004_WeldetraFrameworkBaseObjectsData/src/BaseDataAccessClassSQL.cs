@@ -409,7 +409,7 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 							if (sqlParameter.DbType == DbType.String ||
 								sqlParameter.DbType == DbType.StringFixedLength)
 							{
-								if (propertyValue.ToString().Length > sqlParameter.Size)
+								if (propertyValue.ToString().Length > sqlParameter.Size && sqlParameter.Size > -1)
 									throw new BaseException(String.Format("Value Truncated!  Database only supports up to {0} characters, string is {1} characters long.  FieldName was {2}", 
 										sqlParameter.Size,
 										propertyValue.ToString().Length,
@@ -776,10 +776,13 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 							paramForCache = new SqlParameter(parameterName, SqlDbType.Timestamp, size, parameterDescription);
 							break;
 						case "nvarchar":
+							// max_length counts bytes, two a character; -1 (max) stays.
+							size = size > 0 ? size / 2 : size;
 							param = new SqlParameter(parameterName, SqlDbType.NVarChar, size, parameterDescription);
 							paramForCache = new SqlParameter(parameterName, SqlDbType.NVarChar, size, parameterDescription);
 							break;
 						case "nchar":
+							size = size > 0 ? size / 2 : size;
 							param = new SqlParameter(parameterName, SqlDbType.NChar, size, parameterDescription);
 							paramForCache = new SqlParameter(parameterName, SqlDbType.NChar, size, parameterDescription);
 							break;
