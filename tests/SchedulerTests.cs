@@ -99,10 +99,10 @@ namespace Weldetra.Tests
 		[Fact]
 		public void ListsTheClientDaysThatHoldAppointments()
 		{
-			m_controller.AddRange(new[] { Normal(16, 17, 1), Normal(50, 51, 3), new Appointment(AppointmentType.Normal, Day.AddDays(4), Day.AddDays(5), 1) { AllDay = true } });
+			m_controller.AddRange(new[] { Normal(16, 17, 1), Normal(48, 72, 1), Normal(50, 51, 3), new Appointment(AppointmentType.Normal, Day.AddDays(4), Day.AddDays(5), 1) { AllDay = true } });
 			AppointmentResourcesMatchFilter filter = new AppointmentResourcesMatchFilter(new ResourceBaseCollection { new Resource(1, "A") }, new TimeZoneHelper(TimeZoneInfo.Utc, m_storage.ClientTimeZone));
 
-			Assert.Equal(new[] { Day.AddDays(1), Day.AddDays(4) }, m_controller.GetAppointmentDates(Days(0, 7), "UTC", filter).OrderBy(d => d));
+			Assert.Equal(new[] { Day.AddDays(1), Day.AddDays(2), Day.AddDays(3), Day.AddDays(4) }, m_controller.GetAppointmentDates(Days(0, 7), "UTC", filter).OrderBy(d => d));
 		}
 
 		[Fact]
@@ -202,6 +202,9 @@ namespace Weldetra.Tests
 			Assert.Equal(Tuple.Create((object)"R0", TimeSpan.FromHours(1), (object)0, (object)null), runs[0].Result);
 			Assert.Equal(Tuple.Create((object)"R1", TimeSpan.FromHours(2), (object)0, (object)null), runs[1].Result);
 			Assert.Throws<ArgumentException>(() => ReflectionUtils.GetPropertyValue(Day, "Nothing"));
+			object point = new System.Drawing.Point();
+			ReflectionUtils.SetPropertyValue(point, "X", 5);
+			Assert.Equal(5, ((System.Drawing.Point)point).X);
 		}
 	}
 }

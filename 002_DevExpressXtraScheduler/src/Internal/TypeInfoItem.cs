@@ -35,7 +35,7 @@ namespace DevExpress.XtraScheduler.Internal {
 				PropertyInfo property = GetProperty(propertyName);
 				ParameterExpression target = Expression.Parameter(typeof(object));
 				ParameterExpression newValue = Expression.Parameter(typeof(object));
-				Expression assign = Expression.Assign(Expression.Property(Expression.Convert(target, type), property), Expression.Convert(newValue, property.PropertyType));
+				Expression assign = Expression.Assign(Expression.Property(type.IsValueType ? Expression.Unbox(target, type) : Expression.Convert(target, type), property), Expression.Convert(newValue, property.PropertyType));
 				return Expression.Lambda<Action<object, object>>(assign, target, newValue).Compile();
 			})(instance, value);
 		}

@@ -51,12 +51,11 @@ namespace DevExpress.XtraScheduler.Native {
 		}
 		public TimeZoneInfo ClientTimeZone { get; }
 		/// <summary>
-		/// The interval in client time. With keepWholeDays, an interval of whole days (from one
-		/// midnight to a later one, as all-day appointments have) names dates, not moments, and
-		/// stays as it is.
+		/// The interval in client time. With keepWholeDays, an all-day interval names dates, not
+		/// moments, and stays as it is.
 		/// </summary>
 		public TimeInterval ToClientTime(TimeInterval interval, bool keepWholeDays) {
-			if (keepWholeDays && interval.Start.TimeOfDay == TimeSpan.Zero && interval.End.TimeOfDay == TimeSpan.Zero && interval.Duration > TimeSpan.Zero)
+			if (keepWholeDays && interval.AllDay)
 				return interval;
 			return TimeZoneEngine.Convert(interval, operationTimeZone, ClientTimeZone);
 		}

@@ -86,7 +86,7 @@ namespace DevExpress.XtraScheduler {
 			return new Appointment(this, AppointmentType.Occurrence, recurrenceIndex, interval);
 		}
 		TimeInterval IInternalAppointment.GetInterval() {
-			return new TimeInterval(Start, End);
+			return new TimeInterval(Start, End) { AllDay = AllDay };
 		}
 		public override string ToString() {
 			return string.Format("{0} ({1:g} - {2:g})", Subject, Start, End);

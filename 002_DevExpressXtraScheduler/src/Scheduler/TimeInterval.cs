@@ -17,6 +17,10 @@ namespace DevExpress.XtraScheduler {
 		public DateTime End { get { return end; } set { end = value < start ? start : value; } }
 		public TimeSpan Duration { get { return end - start; } }
 		/// <summary>
+		/// True for an all-day appointment's interval, whose bounds name dates, not moments.
+		/// </summary>
+		public bool AllDay { get; set; }
+		/// <summary>
 		/// True when the two intervals share more than a bound. A zero-length interval intersects
 		/// an interval that holds its moment, counting the start but not the end, and an equal one.
 		/// </summary>
