@@ -118,6 +118,43 @@ namespace Weldetra.Tests
 		}
 
 		[Fact]
+		public void EditColumnsAppliesOnOkOnlyAndAdvancedConfigurationEditsTheView()
+		{
+			EnhancedGridControl grid = NewGrid();
+			GridView view = (GridView)grid.MainView;
+			Func<IEnumerable<int>> order = () => new[] { "Id", "Name", "Vaccinated" }.Select(field => Column(grid, field).VisibleIndex);
+			m_form.Show();
+			Ui.AnswerDialog("OK", p_change: dialog =>
+			{
+				CheckedListBox columns = Ui.Find<CheckedListBox>(dialog).Single();
+				columns.SetItemChecked(2, false);
+				columns.SelectedIndex = 1;
+				Ui.Click(dialog, "Up");
+			});
+			grid.EditColumnsToolStripMenuItem.PerformClick();
+			Assert.Equal(new[] { 1, 0, -1 }, order());
+
+			Ui.AnswerDialog("Cancel", p_change: dialog => Ui.Find<CheckedListBox>(dialog).Single().SetItemChecked(0, false));
+			grid.EditColumnsToolStripMenuItem.PerformClick();
+			Assert.Equal(new[] { 1, 0, -1 }, order());
+
+			Ui.OnDialog(dialog =>
+			{
+				GridItem item = Ui.Find<PropertyGrid>(dialog).Single().SelectedGridItem;
+				while (item.Parent != null)
+					item = item.Parent;
+				item = item.GridItems.Cast<GridItem>().SelectMany(category => category.GridItems.Cast<GridItem>()).Single(option => option.Label == "OptionsView");
+				item.Expanded = true;
+				GridItem headers = item.GridItems.Cast<GridItem>().Single(option => option.Label == "ShowColumnHeaders");
+				headers.PropertyDescriptor.SetValue(item.Value, false);
+				dialog.Close();
+			});
+			grid.AdvancedConfigurationToolStripMenuItem.PerformClick();
+			Assert.False(view.OptionsView.ShowColumnHeaders);
+			Assert.Equal(0, view.CalcHitInfo(new Point(5, 5)).RowHandle);
+		}
+
+		[Fact]
 		public void ExportsEachTypeToItsFile()
 		{
 			EnhancedGridControl grid = NewGrid();

@@ -23,9 +23,22 @@ namespace Weldetra.Tests
 	/// <summary>What a user does to a window: answering its dialogs, pressing keys, waiting.</summary>
 	static class Ui
 	{
-		/// <summary>Answers the next modal dialog that opens: sets its text box, if given, and clicks
-		/// the button with the given text.</summary>
-		public static void AnswerDialog(String p_button, String p_text = null)
+		/// <summary>Answers the next modal dialog that opens: sets its text box, if given, makes the
+		/// change, if given, and clicks the button with the given text.</summary>
+		public static void AnswerDialog(String p_button, String p_text = null, Action<Form> p_change = null)
+		{
+			OnDialog(dialog =>
+			{
+				TextBox box = Find<TextBox>(dialog).FirstOrDefault();
+				if (p_text != null)
+					box.Text = p_text;
+				p_change?.Invoke(dialog);
+				Click(dialog, p_button);
+			});
+		}
+
+		/// <summary>Runs the action on the UI thread once the next modal dialog is shown.</summary>
+		public static void OnDialog(Action<Form> p_action)
 		{
 			Timer timer = new Timer { Interval = 20 };
 			timer.Tick += (sender, e) =>
@@ -34,12 +47,15 @@ namespace Weldetra.Tests
 				if (dialog == null)
 					return;
 				timer.Dispose();
-				TextBox box = Find<TextBox>(dialog).FirstOrDefault();
-				if (p_text != null)
-					box.Text = p_text;
-				Find<Button>(dialog).First(button => button.Text.Replace("&", "") == p_button).PerformClick();
+				p_action(dialog);
 			};
 			timer.Start();
+		}
+
+		/// <summary>Clicks the button with the given text.</summary>
+		public static void Click(Control p_parent, String p_button)
+		{
+			Find<Button>(p_parent).First(button => button.Text.Replace("&", "") == p_button).PerformClick();
 		}
 
 		static Control[] All(Control p_parent)
