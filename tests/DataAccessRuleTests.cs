@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Threading.Tasks;
 using Weldetra.Framework.BaseObjects;
 using Weldetra.Framework.BaseObjects.DataAccess;
 using Xunit;
@@ -18,6 +19,8 @@ namespace Weldetra.Tests
 				LoadParametersFromObject(p_source, p_parameters, p_translations);
 			}
 			public void Search(SqlParameterCollection p_parameters) { LoadSearchParameters(p_parameters); }
+			public Task FillAsync(Object p_source, SqlParameterCollection p_parameters) { return LoadParametersFromObjectAsync(p_source, p_parameters, null); }
+			public Task SearchAsync(SqlParameterCollection p_parameters) { return LoadSearchParametersAsync(p_parameters); }
 		}
 
 		class Row
@@ -71,6 +74,7 @@ namespace Weldetra.Tests
 			row.Created = new DateTime(2020, 5, 1);
 			NewProbe().Fill(row, parameters, translations);
 			Assert.Equal(row.Created, parameters["@Created"].Value);
+			Assert.Equal(TaskStatus.RanToCompletion, NewProbe().FillAsync(row, Parameters(new SqlParameter("@Title", SqlDbType.NVarChar, 10, "Title"))).Status);
 		}
 
 		[Fact]
@@ -86,6 +90,9 @@ namespace Weldetra.Tests
 			Assert.Contains("(Nobody)", e.Message);
 			Assert.Equal("Parameter Nobody is not being used by the stored procedure.", Assert.Single(probe.Errors).Message);
 			Assert.Equal(id, parameters["@Key"].Value);
+
+			probe.SearchParameters.Remove("Nobody");
+			Assert.Equal(TaskStatus.RanToCompletion, probe.SearchAsync(parameters).Status);
 		}
 
 		[Fact]

@@ -1,5 +1,7 @@
 using System;
+using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
 using Weldetra.Framework.BaseObjects;
 using Weldetra.Framework.BaseObjects.DataAccess;
 using Xunit;
@@ -13,13 +15,15 @@ namespace Weldetra.Tests
 		class Calls : BaseDataAccessClassSQL
 		{
 			public Calls(BaseDataAccessOptions p_options) : base(p_options) { }
+			public Calls(SqlConnection p_connection, SqlTransaction p_transaction, BaseDataAccessOptions p_options) : base(p_connection, p_transaction, p_options) { }
 			public BaseResult Proc(String p_name) { return ExecuteStoredProc(p_name); }
 			public BaseResult Sql(String p_sql) { return ExecuteSqlStatement(p_sql); }
-			public void Fill(String p_name, Object p_source)
+			public SqlParameterCollection Fill(String p_name, Object p_source)
 			{
 				SqlCommand command = new SqlCommand("[" + p_name + "]");
 				CreateParameterList(command);
 				LoadParametersFromObject(p_source, command.Parameters, null);
+				return command.Parameters;
 			}
 		}
 
@@ -92,6 +96,13 @@ namespace Weldetra.Tests
 			New().Fill(procedure, new { LayoutTitle = "Fives", LayoutKey = key });
 			BaseException e = Assert.Throws<BaseException>(() => New().Fill(procedure, new { LayoutTitle = "Sixes!", LayoutKey = key }));
 			Assert.Contains("Value Would be Truncated!  Database only supports up to 5 characters, string is 6", e.Message);
+
+			procedure = "Typed" + Guid.NewGuid().ToString("N");
+			New().Sql("CREATE PROCEDURE " + procedure + " @Price numeric(10, 2), @Born datetime2, @Seen datetimeoffset AS RETURN 0");
+			SqlParameterCollection filled = New().Fill(procedure, new { Price = 12.5m, Born = new DateTime(2020, 1, 2), Seen = new DateTime(2026, 12, 14) });
+			Assert.Equal(new[] { SqlDbType.Decimal, SqlDbType.DateTime2, SqlDbType.DateTimeOffset }, new[] { "@Price", "@Born", "@Seen" }.Select(name => filled[name].SqlDbType).ToArray());
+			Assert.Equal(12.5m, filled["@Price"].Value);
+			Assert.Equal(new DateTime(2020, 1, 2), filled["@Born"].Value);
 		}
 
 		[Fact]
@@ -140,6 +151,17 @@ namespace Weldetra.Tests
 			Assert.Equal("A,B,C", calls.Sql("SELECT STRING_AGG(LayoutTitle, ',') FROM Layouts WHERE LayoutKey = '" + m_key + "'").Data);
 			Assert.True(calls.RollbackTransaction());
 			Assert.Equal("A,B", Titles());
+
+			using (SqlConnection connection = new SqlConnection(m_options.ConnectionString))
+			{
+				connection.Open();
+				SqlTransaction transaction = connection.BeginTransaction();
+				using (Calls shared = new Calls(connection, transaction, m_options))
+					shared.Sql(Insert("D"));
+				Assert.Equal(ConnectionState.Open, connection.State);
+				transaction.Commit();
+			}
+			Assert.Equal("A,B,D", Titles());
 		}
 	}
 }

@@ -28,6 +28,10 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 
 		private SqlTransaction m_transaction = null;
 
+		// True when the connection and transaction came from the sharing constructor: their owner
+		// closes and disposes them, never Dispose.
+		private Boolean m_callersConnection = false;
+
 		/// <summary>Connection.</summary>
 		public SqlConnection Connection
 		{
@@ -59,6 +63,7 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 
 			m_connection = p_sqlConnection;
 			m_transaction = p_sqlTransaction;
+			m_callersConnection = true;
 
 			this.UseSharedConnection = true;
 		}
@@ -340,7 +345,7 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 									if (((Byte[])propertyValue).Length > sqlParameter.Size && sqlParameter.Size > -1)
 										throw new BaseException(String.Format("Value Would be Truncated!  Database only supports up to {0} bytes, data is {1} bytes long.  FieldName was {2}",
 											sqlParameter.Size,
-											propertyValue.ToString().Length,
+											((Byte[])propertyValue).Length,
 											sourceColumn));
 								}
 
@@ -364,6 +369,7 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 			}
 
 			TaskCompletionSource<Boolean> ts = new TaskCompletionSource<Boolean>();
+			ts.SetResult(true);
 			return ts.Task;
 
 		}
@@ -426,11 +432,11 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 							{
 								sqlParameter.Value = propertyValue;
 							}
-
-							// Parameter names are unique within a procedure, so each key is added
-							// at most once and Add cannot meet a duplicate.
-							parameterSet.Add(fieldName, "");
 						}
+
+						// Parameter names are unique within a procedure, so each key is added
+						// at most once and Add cannot meet a duplicate. A null value leaves DBNull.
+						parameterSet.Add(fieldName, "");
 					}
 				} // if Direction
 			} // Foreach
@@ -457,6 +463,7 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 			}
 
 			TaskCompletionSource<Boolean> ts = new TaskCompletionSource<Boolean>();
+			ts.SetResult(true);
 			return ts.Task;
 
 		}
@@ -595,7 +602,7 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 				cmd.CommandText = cmd.CommandText + "   sc.[length],";
 				cmd.CommandText = cmd.CommandText + "   sc.[xprec],";
 				cmd.CommandText = cmd.CommandText + "	  sc.[xscale],";
-				cmd.CommandText = cmd.CommandText + "	  sc.[is_output]";
+				cmd.CommandText = cmd.CommandText + "	  sc.[isoutparam]";
 				cmd.CommandText = cmd.CommandText + " FROM";
 				cmd.CommandText = cmd.CommandText + "   syscolumns sc WITH (NOLOCK)";
 				cmd.CommandText = cmd.CommandText + "   LEFT OUTER JOIN sysobjects so WITH (NOLOCK) ON so.[id] = sc.[id]";
@@ -714,6 +721,14 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 							param = new SqlParameter(parameterName, SqlDbType.DateTime, size, parameterDescription);
 							paramForCache = new SqlParameter(parameterName, SqlDbType.DateTime, size, parameterDescription);
 							break;
+						case "datetime2":
+							param = new SqlParameter(parameterName, SqlDbType.DateTime2, size, parameterDescription);
+							paramForCache = new SqlParameter(parameterName, SqlDbType.DateTime2, size, parameterDescription);
+							break;
+						case "datetimeoffset":
+							param = new SqlParameter(parameterName, SqlDbType.DateTimeOffset, size, parameterDescription);
+							paramForCache = new SqlParameter(parameterName, SqlDbType.DateTimeOffset, size, parameterDescription);
+							break;
 						case "date":
 							param = new SqlParameter(parameterName, SqlDbType.Date, size, parameterDescription);
 							paramForCache = new SqlParameter(parameterName, SqlDbType.Date, size, parameterDescription);
@@ -744,8 +759,8 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 							break;
 						case "numeric":
 
-							param = new SqlParameter(parameterName, SqlDbType.VarChar, size);
-							paramForCache = new SqlParameter(parameterName, SqlDbType.VarChar, size);
+							param = new SqlParameter(parameterName, SqlDbType.Decimal, size, parameterDescription);
+							paramForCache = new SqlParameter(parameterName, SqlDbType.Decimal, size, parameterDescription);
 							break;
 						case "smallmoney":
 							param = new SqlParameter(parameterName, SqlDbType.SmallMoney, size, parameterDescription);
@@ -907,6 +922,8 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 		{
 			if (UseSharedConnection == false)
 			{
+					// An earlier call's transaction is finished, so a failed Open rolls nothing back.
+					m_transaction = null;
 					m_connection.Open();
 					// On an owned connection, each statement runs in its own transaction. It is
 					// committed after a successful ExecuteScalar and rolled back on SqlException.
@@ -951,7 +968,7 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 			// The flag is set after the first pass, so later calls do nothing.
 			if (!this.disposedValue)
 			{
-				if (disposing)
+				if (disposing && m_callersConnection == false)
 				{
 					// dispose cached objects
 					if (m_transaction != null)

@@ -32,7 +32,8 @@ class ExecutionResult
 class SqlEngine : IDisposable
 {
 	static readonly (int Id, string Name)[] s_types =
-		{ (56, "int"), (104, "bit"), (231, "nvarchar"), (167, "varchar"), (61, "datetime"), (36, "uniqueidentifier"), (165, "varbinary"), (127, "bigint"), (62, "float") };
+		{ (56, "int"), (104, "bit"), (231, "nvarchar"), (167, "varchar"), (61, "datetime"), (36, "uniqueidentifier"), (165, "varbinary"), (127, "bigint"), (62, "float"),
+		  (108, "numeric"), (42, "datetime2"), (43, "datetimeoffset") };
 	static readonly Regex s_procedureHeader = new(@"^\s*CREATE\s+PROC(?:EDURE)?\s+(?:\[?dbo\]?\.)?\[?(\w+)\]?(.*?)\bAS\b(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 	static readonly Regex s_parameter = new(@"@(\w+)\s+(\w+)(?:\s*\(\s*(\w+)\s*(?:,\s*(\d+))?\s*\))?(?:\s*=\s*('(?:[^']|'')*'|[-\w.]+))?(?:\s+(OUT|OUTPUT)\b)?", RegexOptions.IgnoreCase);
 	readonly SqliteConnection m_connection;
@@ -115,12 +116,15 @@ class SqlEngine : IDisposable
 			if (known.Name == null)
 				throw new SqlError(2715, $"Column, parameter, or variable #{ordinal + 1}: Cannot find data type {type}.");
 			string length = parameter.Groups[3].Value;
+			int digits = type == "numeric" ? int.Parse(length == "" ? "18" : length) : 0;
 			int maxLength = type switch
 			{
-				"int" => 4, "bit" => 1, "datetime" => 8, "uniqueidentifier" => 16, "bigint" => 8, "float" => 8,
+				"int" => 4, "bit" => 1, "datetime" => 8, "uniqueidentifier" => 16, "bigint" => 8, "float" => 8, "datetime2" => 8, "datetimeoffset" => 10,
+				"numeric" => digits <= 9 ? 5 : digits <= 19 ? 9 : digits <= 28 ? 13 : 17,
 				_ => length.Equals("max", StringComparison.OrdinalIgnoreCase) ? -1 : int.Parse(length == "" ? "1" : length) * (type == "nvarchar" ? 2 : 1)
 			};
-			(int precision, int scale) = type switch { "int" => (10, 0), "bit" => (1, 0), "datetime" => (23, 3), "bigint" => (19, 0), "float" => (53, 0), _ => (0, 0) };
+			(int precision, int scale) = type switch { "int" => (10, 0), "bit" => (1, 0), "datetime" => (23, 3), "bigint" => (19, 0), "float" => (53, 0),
+				"numeric" => (digits, int.Parse(parameter.Groups[4].Success ? parameter.Groups[4].Value : "0")), "datetime2" => (27, 7), "datetimeoffset" => (34, 7), _ => (0, 0) };
 			Run("INSERT INTO sys.parameters VALUES (@id, @ordinal, @name, @type, @length, @precision, @scale, @output)", new()
 			{
 				["id"] = id, ["ordinal"] = ++ordinal, ["name"] = "@" + parameter.Groups[1].Value, ["type"] = known.Id,
