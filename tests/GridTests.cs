@@ -78,6 +78,7 @@ namespace Weldetra.Tests
 			grid.ResetLayout();
 			Assert.True(Column(grid, "Vaccinated").Visible);
 			Assert.False(Column(NewGrid(), "Vaccinated").Visible);
+			Assert.False(Column(NewGrid(g => { Column(g, "Name").ColumnEditName = "nameEdit"; Column(g, "Name").OptionsColumn.AllowEdit = false; }), "Name").OptionsColumn.AllowEdit);
 
 			grid.LoadLayoutToolStripMenuItem.DropDownItems[0].PerformClick();
 			Assert.False(Column(grid, "Vaccinated").Visible);

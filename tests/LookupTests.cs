@@ -73,7 +73,7 @@ namespace Weldetra.Tests
 		}
 
 		[Fact]
-		public void ArrowsAndEnterChooseARowAndMoveOn()
+		public void ArrowsAndEnterOrAClickChooseARowAndMoveOn()
 		{
 			m_form.Show();
 			Enter();
@@ -84,6 +84,16 @@ namespace Weldetra.Tests
 			Assert.Equal("Max", m_edit.Text);
 			Assert.Equal(3, m_lookup.EditValue);
 			Assert.True(Ui.Pump(500, () => m_next.Focused));
+
+			Enter();
+			Type("B");
+			Assert.True(Ui.Pump(2000, () => m_searches == 2));
+			MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, 5, 30, 0);
+			Ui.Raise(m_lookup.gridControl1, "OnMouseDown", click);
+			Ui.Raise(m_lookup.gridControl1, "OnMouseClick", click);
+			Assert.Equal("Bella", m_edit.Text);
+			Assert.True(Ui.Pump(500, () => m_next.Focused));
+			Assert.NotNull(m_lookup.DataSource);
 		}
 
 		[Fact]

@@ -29,7 +29,7 @@ namespace Weldetra.DeveloperExpress.Reports
 
 			dataStream = new MemoryStream();
 			xrReport.ExportToHtml(dataStream);
-			rtnValue = System.Text.Encoding.ASCII.GetString(dataStream.ToArray());
+			rtnValue = System.Text.Encoding.UTF8.GetString(dataStream.ToArray());
 			dataStream.Close();
 			dataStream.Dispose();
 

@@ -32,7 +32,6 @@ namespace DevExpress.XtraGrid.Columns
 		public string Caption { get; set; }
 		public int Width { get; set; } = 120;
 		public string ColumnEditName { get; set; } = "";
-		public bool ReadOnly { get; set; }
 		public OptionsColumn OptionsColumn { get; } = new OptionsColumn();
 
 		public bool Visible

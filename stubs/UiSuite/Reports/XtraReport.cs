@@ -74,7 +74,7 @@ namespace DevExpress.XtraReports.UI
 					html.Append("<tr>" + string.Concat(row.Select(c => "<td>" + WebUtility.HtmlEncode(c) + "</td>")) + "</tr>\n");
 				html.Append("</table>\n");
 			}
-			byte[] bytes = Encoding.ASCII.GetBytes(html.Append("</body></html>\n").ToString());
+			byte[] bytes = Encoding.UTF8.GetBytes(html.Append("</body></html>\n").ToString());
 			stream.Write(bytes, 0, bytes.Length);
 		}
 

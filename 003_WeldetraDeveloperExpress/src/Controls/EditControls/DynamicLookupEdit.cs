@@ -506,10 +506,14 @@ namespace Weldetra.DeveloperExpress.Controls.EditControls
             GridColumn l_column;
             int l_index = 0;
 
-            // An empty column list hides the headers.
+            // An empty column list hides the headers; a list with columns shows them again.
             if (m_columns.Count == 0)
             {
                 gridView1.OptionsView.ShowColumnHeaders = false;
+            }
+            else
+            {
+                gridView1.OptionsView.ShowColumnHeaders = true;
             }
             foreach (string i in m_columns)
             {
@@ -732,7 +736,7 @@ namespace Weldetra.DeveloperExpress.Controls.EditControls
             {
                 ClosePopup(false);
                 e.Handled = true;
-                this.SelectNextControl(this, true, true, true, true);
+                this.Parent.SelectNextControl(this, true, true, true, true);
             }
         }
 

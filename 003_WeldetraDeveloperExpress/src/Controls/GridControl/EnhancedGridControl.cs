@@ -521,7 +521,7 @@ namespace Weldetra.DeveloperExpress.Controls.GridControl
         {
           columnEditable = m_columnEditingList[col.FieldName];
 
-          if(col.ReadOnly != columnEditable)
+          if(col.OptionsColumn.AllowEdit != columnEditable)
           {
             col.OptionsColumn.AllowEdit = columnEditable;
           }
