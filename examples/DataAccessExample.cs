@@ -5,7 +5,7 @@ using Weldetra.Framework.BaseObjects.DataAccess;
 
 namespace Weldetra.Examples
 {
-	/// <summary>Part 004: a data-access class of the caller's, run against the SQL Server stand-in.</summary>
+	/// <summary>A data-access class of the caller's, run against the SQL Server stand-in.</summary>
 	static class DataAccessExample
 	{
 		/// <summary>Layout rows of one grid key, through the layouts procedures and plain statements.</summary>

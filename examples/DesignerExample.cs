@@ -11,7 +11,7 @@ using DevExpress.XtraReports.UI;
 
 namespace Weldetra.Examples
 {
-	/// <summary>Part 001: the designer host's part. A design surface creates a picture box, and so
+	/// <summary>The designer host's part. A design surface creates a picture box, and so
 	/// its designer, and the host edits it as a property grid and smart tags would.</summary>
 	static class DesignerExample
 	{

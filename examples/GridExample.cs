@@ -19,7 +19,7 @@ using Weldetra.Framework.BaseObjects.DataAccess;
 
 namespace Weldetra.Examples
 {
-	/// <summary>Part 003: its grid and lookup on a form, and its report helper.</summary>
+	/// <summary>Weldetra.DeveloperExpress: its grid and lookup on a form, and its report helper.</summary>
 	static class GridExample
 	{
 		/// <summary>The business objects the form lists.</summary>

@@ -8,7 +8,7 @@ using DevExpress.XtraScheduler.Native;
 
 namespace Weldetra.Examples
 {
-	/// <summary>Part 002: a storage handed to the appointment index, which is filled and asked.</summary>
+	/// <summary>A storage handed to the appointment index, which is filled and asked.</summary>
 	static class SchedulerExample
 	{
 		/// <summary>The caller's storage: operation time is UTC, one client shows Tokyo time.</summary>

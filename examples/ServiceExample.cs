@@ -8,7 +8,7 @@ using Weldetra.DeveloperExpress.wsDataAccess;
 
 namespace Weldetra.Examples
 {
-	/// <summary>Part 003's web-service client, against the DataAccess service stand-in that App.config names.</summary>
+	/// <summary>The DataAccess web-service client, against the DataAccess service stand-in that App.config names.</summary>
 	static class ServiceExample
 	{
 		public static int Run(String p_password)

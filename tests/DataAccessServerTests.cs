@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Weldetra.Tests
 {
-	/// <summary>Part 004's jobs through BaseDataAccessClassSQL against the SQL Server stand-in.</summary>
+	/// <summary>BaseDataAccessClassSQL against the SQL Server stand-in.</summary>
 	[Collection("SqlServer")]
 	public class DataAccessServerTests
 	{

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Weldetra.Tests
 {
-	/// <summary>Part 003's web-service client against the DataAccess service stand-in, which runs its
+	/// <summary>The DataAccess web-service client against the DataAccess service stand-in, which runs its
 	/// requests on the SQL Server stand-in.</summary>
 	[Collection("SqlServer")]
 	public sealed class DataServiceTests : IDisposable

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Weldetra.Tests
 {
-	/// <summary>Part 001: the picture-box designer as a design surface creates it.</summary>
+	/// <summary>The picture-box designer as a design surface creates it.</summary>
 	public sealed class DesignerTests : IDisposable
 	{
 		readonly DesignSurface m_surface = new DesignSurface(typeof(UserControl));

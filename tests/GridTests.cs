@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Weldetra.Tests
 {
-	/// <summary>Part 003: EnhancedGridControl on a form, its layouts stored through the SQL stand-in.</summary>
+	/// <summary>EnhancedGridControl on a form, its layouts stored through the SQL stand-in.</summary>
 	[Collection("SqlServer")]
 	public sealed class GridTests : IDisposable
 	{

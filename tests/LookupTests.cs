@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Weldetra.Tests
 {
-	/// <summary>Part 003: DynamicLookupEdit on a form, typed into as a user would.</summary>
+	/// <summary>DynamicLookupEdit on a form, typed into as a user would.</summary>
 	public sealed class LookupTests : IDisposable
 	{
 		readonly Form m_form = new Form();

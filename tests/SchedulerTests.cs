@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Weldetra.Tests
 {
-	/// <summary>Part 002: the appointment index through AppointmentTreeController.</summary>
+	/// <summary>The appointment index through AppointmentTreeController.</summary>
 	public class SchedulerTests
 	{
 		class Storage : IInternalSchedulerStorageBase, IStorageVisualClient

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Weldetra.Tests
 {
-	/// <summary>Part 003's settings objects on BaseClass.</summary>
+	/// <summary>The settings objects on BaseClass.</summary>
 	public class SettingsTests
 	{
 		[Fact]

@@ -17,7 +17,7 @@ namespace Weldetra.Tests
 		public SqlServerFixture()
 		{
 			m_process = Start("dotnet", "stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll", String.Format("--port 0 --data \"{0}\" --schema \"{1}\"",
-				m_dataFile, Path.Combine(Root, "003_WeldetraDeveloperExpress/Database/Layouts.sql")), out String port);
+				m_dataFile, Path.Combine(Root, "Weldetra.DeveloperExpress/Database/Layouts.sql")), out String port);
 			ConnectionString = "Data Source=127.0.0.1," + port + ";Initial Catalog=Weldetra;User ID=sa;Password=standin";
 		}
 
