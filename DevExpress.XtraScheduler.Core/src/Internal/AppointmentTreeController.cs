@@ -22,8 +22,7 @@ namespace DevExpress.XtraScheduler.Internal {
 			foreach (Appointment apt in appointments.GetAppointments(interval, timeZoneId)) {
 				if (cancellation.IsCancellationRequested)
 					break;
-				// Uses a non-short-circuit &, but with bool operands the result is the same as &&.
-				if (apt.Type == AppointmentType.Pattern & expandPatterns) {
+				if (apt.Type == AppointmentType.Pattern && expandPatterns) {
 					TimeInterval newInterval = interval;
 					// All-day patterns are indexed in operation time, so the period is converted
 					// before expanding.
