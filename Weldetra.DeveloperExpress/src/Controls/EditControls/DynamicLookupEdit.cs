@@ -477,11 +477,11 @@ namespace Weldetra.DeveloperExpress.Controls.EditControls
             {
                 return;
             }
-            BaseClass l_currentBreed = (BaseClass)this.gridView1.GetRow(this.gridView1.FocusedRowHandle);
+            BaseClass l_currentItem = (BaseClass)this.gridView1.GetRow(this.gridView1.FocusedRowHandle);
 
             // Without a focused row, or on an explicit reset, the text goes back to what it was on
             // entering, unless KeepTextOnInvalidLookup is set. A reset always restores the text.
-            if (l_currentBreed is null || p_reset)
+            if (l_currentItem is null || p_reset)
             {
                 if (!KeepTextOnInvalidLookup || p_reset)
                 {
@@ -490,7 +490,7 @@ namespace Weldetra.DeveloperExpress.Controls.EditControls
             }
             else
             {
-                this.customEdit.Text = l_currentBreed.GetPropertyValue(m_displayField).ToString();
+                this.customEdit.Text = l_currentItem.GetPropertyValue(m_displayField).ToString();
             }
 
             // The panel is hidden before EditValue is announced, so listeners see the closed
@@ -610,16 +610,16 @@ namespace Weldetra.DeveloperExpress.Controls.EditControls
             switch (e.KeyChar)
             {
                 // Escape closes the popup, restores the original text and selects it for retyping.
-                case (char)27:
+                case (char)Keys.Escape:
                     ClosePopup(true);
                     this.customEdit.SelectAll();
                     e.Handled = true;
                     break;
                 // Tab, Enter and plus all act as "move to next control" only when the plus-for-tab
                 // option is on. Otherwise they fall through to normal handling.
-                case ((char)9):
-                case ((char)13):
-                case ((char)43):
+                case (char)Keys.Tab:
+                case (char)Keys.Enter:
+                case '+':
                     // UseGlobalOptions takes the application-wide setting instead of this
                     // control's own.
                     if (Options.UseGlobalOptions)
@@ -714,16 +714,16 @@ namespace Weldetra.DeveloperExpress.Controls.EditControls
             // Having no row clears the text.
             if (!this.panelControl1.Visible)
             {
-                BaseClass l_breed = (BaseClass)this.gridView1.GetRow(this.gridView1.FocusedRowHandle);
+                BaseClass l_item = (BaseClass)this.gridView1.GetRow(this.gridView1.FocusedRowHandle);
 
 
-                if (l_breed is null)
+                if (l_item is null)
                 {
                     customEdit.Text = "";
                     return;
                 }
 
-                customEdit.Text = l_breed.GetPropertyValue(m_displayField).ToString();
+                customEdit.Text = l_item.GetPropertyValue(m_displayField).ToString();
             }
 
         }

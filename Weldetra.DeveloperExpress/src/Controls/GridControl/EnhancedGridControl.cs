@@ -419,7 +419,7 @@ namespace Weldetra.DeveloperExpress.Controls.GridControl
 
       // This records each column that has an editor together with its design-time AllowEdit
       // setting. ValidateEditors reapplies these after a saved layout is restored.
-      foreach (DevExpress.XtraGrid.Columns.GridColumn col in ((ColumnView)view).Columns)
+      foreach (DevExpress.XtraGrid.Columns.GridColumn col in view.Columns)
       {
         if(col.ColumnEditName != "")
         {
@@ -515,7 +515,7 @@ namespace Weldetra.DeveloperExpress.Controls.GridControl
       DevExpress.XtraGrid.Views.Grid.GridView view = (DevExpress.XtraGrid.Views.Grid.GridView)this.MainView;
       bool columnEditable = false;
 
-      foreach (DevExpress.XtraGrid.Columns.GridColumn col in ((ColumnView)view).Columns)
+      foreach (DevExpress.XtraGrid.Columns.GridColumn col in view.Columns)
       {
         if(m_columnEditingList.ContainsKey(col.FieldName) == true)
         {
@@ -1097,10 +1097,8 @@ namespace Weldetra.DeveloperExpress.Controls.GridControl
         LoadLayoutToolStripMenuItem.Visible = (customizationExist == true && Options.AllowLayoutLoading);
         DeleteLayoutToolStripMenuItem.Visible = (customizationExist == true && Options.AllowLayoutDeleting);
         SaveNewLayoutToolStripMenuItem.Visible = (Options.AllowLayoutSaving);
-        // The single & still gives the same result as && for these bools. It only evaluates both
-        // sides.
-        SaveLayoutToolStripMenuItem.Visible = (currentCustomization == true & customizationExist == true && Options.AllowLayoutSaving);
-        SaveLayoutAsDefaultToolStripMenuItem.Visible = (currentCustomization == true & customizationExist == true && currentCustomizationIsDefault == false && Options.AllowLayoutSaving);
+        SaveLayoutToolStripMenuItem.Visible = (currentCustomization == true && customizationExist == true && Options.AllowLayoutSaving);
+        SaveLayoutAsDefaultToolStripMenuItem.Visible = (currentCustomization == true && customizationExist == true && currentCustomizationIsDefault == false && Options.AllowLayoutSaving);
         EditColumnsToolStripMenuItem.Visible = Options.AllowColumnEditing;
         AdvancedConfigurationToolStripMenuItem.Visible = Options.AllowAdvancedGridSettings;
         ExportToolStripMenuItem.Visible = Options.AllowExporting;
@@ -1187,7 +1185,7 @@ namespace Weldetra.DeveloperExpress.Controls.GridControl
 
         ToolStripItem current;
 
-        for(int i = value.Items.Count-1; i >= 0; i += -1)
+        for(int i = value.Items.Count-1; i >= 0; i--)
         {
           current = value.Items[i];
           this.ContextMenuStrip1.Items.Insert(0, current);
