@@ -210,7 +210,7 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 		{
 			// The Async method contains no await, so all work and any exception happen before it
 			// returns. The returned Task is not used.
-			Task t = this.LoadParametersFromObjectAsync(p_sourceObject, p_parameterCollection,
+			this.LoadParametersFromObjectAsync(p_sourceObject, p_parameterCollection,
 				p_columnTranslations);
 		}
 		
@@ -379,7 +379,7 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 		{
 			// The search values are applied synchronously before this returns. An unused search
 			// value throws from here.
-			Task t = this.LoadSearchParametersAsync(p_sqlParameterCollection);
+			this.LoadSearchParametersAsync(p_sqlParameterCollection);
 		}
 
 
@@ -473,7 +473,7 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 		protected void CreateParameterList(SqlCommand p_command)
         {
 			// The parameters are on the command once this returns. The Task result is not needed.
-			Task<Boolean> t = this.CreateParameterListAsync(p_command);
+			this.CreateParameterListAsync(p_command);
 		}
 
 		/// <summary>Create Parameter List for a SQL Command.</summary>
@@ -973,7 +973,7 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 					// dispose cached objects
 					if (m_transaction != null)
 					{
-						((IDisposable)m_transaction).Dispose();
+						m_transaction.Dispose();
 					}
 
 					if (m_connection != null)
@@ -981,7 +981,7 @@ namespace Weldetra.Framework.BaseObjects.DataAccess
 						if (m_connection.State == ConnectionState.Open)
 							m_connection.Close();
 
-						((IDisposable)m_connection).Dispose();
+						m_connection.Dispose();
 					}
 				}
 			}
